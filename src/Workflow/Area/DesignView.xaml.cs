@@ -20,7 +20,8 @@ namespace WorkflowDesigner.Workflow.Area
     public partial class DesignView : WorkflowBase
     {
         /// <summary>
-        /// Set false by Save, and exposed to the hosting page through IsWorkflowChanged.
+        /// Set true where an item is added or removed and false by Save, and exposed to the hosting
+        /// page through IsWorkflowChanged.
         /// </summary>
         bool m_isWorkflowChanged = false;
         bool m_isGridLineShow = true;
@@ -209,6 +210,7 @@ namespace WorkflowDesigner.Workflow.Area
         public void DeleteFlowItem(WorkflowBase item)
         {
             this.LayoutRoot.Children.Remove(item);
+            m_isWorkflowChanged = true;
         }
         public void SetFlowItemFocus(WorkflowBase item)
         {
@@ -234,6 +236,7 @@ namespace WorkflowDesigner.Workflow.Area
             item.IsFocus = true;
             item.BringToTop();
             this.TryResize();
+            m_isWorkflowChanged = true;
         }
 
         /// <summary>
@@ -277,6 +280,7 @@ namespace WorkflowDesigner.Workflow.Area
                 wb.IsFocus = true;
                 wb.BringToTop();
                 this.TryResize();
+                m_isWorkflowChanged = true;
             }
         }
 

@@ -401,13 +401,13 @@ namespace WorkflowDesigner.Workflow.Item
 
         /// <summary>
         /// While focused, the focus colours are kept and hover changes nothing. Otherwise, on leave
-        /// the shadow is filled with the normal colour, not the shadow colour.
+        /// the normal colours come back: the shadow colour on the shadow, the normal one inside.
         /// </summary>
         private void Node_OnMouseLeave(object sender, MouseEventArgs e)
         {
             if (!IsFocus)
             {
-                sNodeShadow.Fill = new SolidColorBrush(clrNormal);
+                sNodeShadow.Fill = new SolidColorBrush(clrShardow);
                 sNodeInner.Fill = new SolidColorBrush(clrNormal);
             }
             this.Cursor = Cursors.Arrow;
