@@ -25,24 +25,11 @@ namespace WorkflowDesigner
 
         private void OnInit()
         {
-            ResizeDesignView();
-            Application.Current.Host.Content.Resized += new EventHandler(Content_Resized);
+            // The design view's own kind gives it no size, so it is sized here to the plug-in
+            // beside the palette. Its first sizing draws the grid and the sample flow.
+            theDesignView.ResizeTo(Math.Max(0, Utility.BrowserClientWidth - theToolBox.Width), Utility.BrowserClientHeight);
             this.MouseLeftButtonDown += new MouseButtonEventHandler(MainPage_MouseLeftButtonDown);
             this.MouseLeftButtonUp += new MouseButtonEventHandler(MainPage_MouseLeftButtonUp);
-        }
-
-        /// <summary>
-        /// The design view's own kind gives it no size, so it is sized here to the plug-in beside
-        /// the palette.
-        /// </summary>
-        private void ResizeDesignView()
-        {
-            theDesignView.ResizeTo(Math.Max(0, Utility.BrowserClientWidth - theToolBox.Width), Utility.BrowserClientHeight);
-        }
-
-        void Content_Resized(object sender, EventArgs e)
-        {
-            ResizeDesignView();
         }
 
         void MainPage_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
