@@ -31,8 +31,8 @@ namespace WorkflowDesigner
 
         public App()
         {
-            this.Startup += this.Application_Startup;
-            this.UnhandledException += this.Application_UnhandledException;
+            this.Startup += new StartupEventHandler(Application_Startup);
+            this.UnhandledException += new EventHandler<ApplicationUnhandledExceptionEventArgs>(Application_UnhandledException);
 
             InitializeComponent();
         }
