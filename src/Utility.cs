@@ -168,7 +168,7 @@ namespace WorkflowDesigner
                 double r = (pt1.Y * ptCenter.X - pt1.Y * ptOuter.X - ptOuter.Y * ptCenter.X + ptOuter.Y * ptOuter.X) -
                     (pt1.X * ptCenter.Y - pt1.X * ptOuter.Y - ptOuter.X * ptCenter.Y + ptOuter.X * ptOuter.Y);
                 double r1 = r / d2;
-                Point pt = new Point(pt2.X + (pt1.X - pt2.X) * r / d2, pt2.Y + (pt1.Y - pt2.Y) * r / d2);
+                Point pt = new Point(pt1.X + (pt2.X - pt1.X) * r / d2, pt1.Y + (pt2.Y - pt1.Y) * r / d2);
 
                 // The crossing must lie on the edge (r1 in 0..1) and inside the bounding box of
                 // the centre-to-outer segment. The truncation to int gives the box check some

@@ -115,6 +115,27 @@ namespace WorkflowDesigner.Tests
             Drag(355, 434, 550, 233);
             Assert.Equal(5, Lines.Count);
             Assert.Equal(2, Output.Split("[MessageBox] 警告: 流程之间已经存在关联!").Length - 1);
+
+            // Zoomed, a start, an activity and a condition keep their dots at their new centres,
+            // and the condition's line leaves the new diamond where the line between the centres
+            // crosses it.
+            WorkflowBase fs = ItemAt(300, 100);
+            WorkflowBase fn2 = ItemAt(300, 300);
+            foreach (WorkflowBase wb in new[] { fs, fn2, fc })
+            {
+                wb.Zoom = 1.5;
+            }
+            m_host.Wait(300);
+            Drag(337, 137, 375, 349);
+            m_host.Wait(300);
+            Drag(375, 349, 390, 452);
+            m_host.Wait(300);
+            Drag(390, 452, 525, 125);
+            Assert.Equal(new[] { fs, fn2, fc }, Lines.Skip(5).Select(l => l.StartNode));
+            PointCollection pc = new PointCollection { new Point(390, 400), new Point(480, 452.5), new Point(390, 505), new Point(300, 452.5) };
+            Point ptCross = Utility.GetLozengeCrossPoint(pc, fc.CenterPoint, ItemAt(500, 100).CenterPoint);
+            Assert.Equal(ptCross.X, Arrow(Lines.Last()).StartPoint.X, 6);
+            Assert.Equal(ptCross.Y, Arrow(Lines.Last()).StartPoint.Y, 6);
         }
 
         [Fact]

@@ -47,6 +47,10 @@ namespace WorkflowDesigner.Tests
             Point pt = Utility.GetLozengeCrossPoint(pc, ptCenter, new Point(0, 0));
             Assert.Equal(30, pt.X, 6);
             Assert.Equal(17.5, pt.Y, 6);
+            // Towards (0,20) it crosses the same edge off its midpoint, at (18,24.5).
+            pt = Utility.GetLozengeCrossPoint(pc, ptCenter, new Point(0, 20));
+            Assert.Equal(18, pt.X, 6);
+            Assert.Equal(24.5, pt.Y, 6);
         }
 
         [Fact]

@@ -190,7 +190,8 @@ namespace WorkflowDesigner.Workflow.Area
         }
 
         /// <summary>
-        /// OnDelete may remove the item from the same Children collection being enumerated here.
+        /// OnDelete only starts the fade; the item leaves the Children collection enumerated here
+        /// when the fade has completed.
         /// </summary>
         public void DeleteSelectedFlowItem()
         {

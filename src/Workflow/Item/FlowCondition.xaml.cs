@@ -234,8 +234,18 @@ namespace WorkflowDesigner.Workflow.Item
 			this.sNodeShadow.Width = this.Width;
 			this.sNodeShadow.Height = this.Height;
 
-			// Re-centres the label from its measured size; the diamond's Points are not recomputed
-			// here, only its Width and Height.
+			// The diamond and its shadow take their corner points from the new size, so links
+			// meet the outline that is drawn, and the handle and label are centred again.
+			foreach (Polygon pg in new Polygon[] { this.sNode, this.sNodeShadow }) {
+				pg.Points.Clear ();
+				pg.Points.Add (new Point (Width / 2.0, 0.0));
+				pg.Points.Add (new Point (Width, Height / 2.0));
+				pg.Points.Add (new Point (Width / 2.0, Height));
+				pg.Points.Add (new Point (0.0, Height / 2.0));
+			}
+			this.sNodeCenter.SetValue (Canvas.TopProperty, (this.Height - this.sNodeCenter.Height) / 2);
+			this.sNodeCenter.SetValue (Canvas.LeftProperty, (this.Width - this.sNodeCenter.Width) / 2);
+			this.txtLable.MaxWidth = this.Width;
 			this.txtLable.SetValue(Canvas.TopProperty, (this.Height - this.txtLable.ActualHeight) / 2);
 			this.txtLable.SetValue(Canvas.LeftProperty, (this.Width - this.txtLable.ActualWidth) / 2);
 

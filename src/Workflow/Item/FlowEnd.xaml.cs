@@ -52,9 +52,8 @@ namespace WorkflowDesigner.Workflow.Item
 		public FlowEnd(bool isPreview)
 		{
 			this.InitializeComponent();
-            // This is set to true whatever the argument is. It has to be set before OnInit, which
-            // reads it when wiring the handlers.
-            isUsedForPreview = true;
+            // This has to be set before OnInit, which reads it when wiring the handlers.
+            isUsedForPreview = isPreview;
 
 			OnInit();
 		}
@@ -193,6 +192,7 @@ namespace WorkflowDesigner.Workflow.Item
 
 			sNodeShadow.Width = base.Width;
 			sNodeShadow.Height = base.Height;
+			txtLable.MaxWidth = base.Width;
 
 			// 设置文本内容在节点内垂直且水平剧中
 			txtLable.SetValue(Canvas.TopProperty,

@@ -66,7 +66,7 @@ namespace WorkflowDesigner.Workflow.Item
         public FlowNormal(bool isPreview)
         {
             InitializeComponent();
-            isUsedForPreview = true;
+            isUsedForPreview = isPreview;
             this.OnInit();
         }
 
@@ -305,6 +305,10 @@ namespace WorkflowDesigner.Workflow.Item
             this.sNode.Height = base.Height;
             this.sNodeShadow.Width = base.Width;
             this.sNodeShadow.Height = base.Height;
+            // The link circle and the label's wrap width follow the new size.
+            sNodeCenter.SetValue(Canvas.TopProperty, (base.Height - sNodeCenter.Height) / 2);
+            sNodeCenter.SetValue(Canvas.LeftProperty, (base.Width - sNodeCenter.Width) / 2);
+            txtLable.MaxWidth = base.Width;
 
             txtLable.SetValue(Canvas.TopProperty, (this.Height - txtLable.ActualHeight) / 2);
             txtLable.SetValue(Canvas.LeftProperty, (this.Width - txtLable.ActualWidth) / 2);

@@ -48,15 +48,14 @@ namespace WorkflowDesigner.Workflow.Item
         }
 
         /// <summary>
-        /// Palette instance. Only the argument's presence matters: any call with it turns on
-        /// preview mode, whatever the bool value.
+        /// Palette instance when isPreview is true: only hover highlighting is wired.
         /// </summary>
         public FlowStart(bool isPreview)
         {
             this.InitializeComponent();
             // Must be set before OnInit, since OnInit reads it to skip the button and move
             // handlers. Hover highlighting stays active.
-            this.isUsedForPreview = true;
+            this.isUsedForPreview = isPreview;
             this.OnInit();
         }
 
@@ -302,6 +301,9 @@ namespace WorkflowDesigner.Workflow.Item
                 sNodeInner.SetValue(Canvas.LeftProperty, 3.0);
                 sNodeShadow.Width = Width;
                 sNodeShadow.Height = Height;
+                sNodeCenter.SetValue(Canvas.TopProperty, (Height - sNodeCenter.Height) / 2);
+                sNodeCenter.SetValue(Canvas.LeftProperty, (Width - sNodeCenter.Width) / 2);
+                txtLable.MaxWidth = Width;
                 txtLable.SetValue(Canvas.TopProperty, (Height - txtLable.ActualHeight) / 2);
                 txtLable.SetValue(Canvas.LeftProperty, (Width - txtLable.ActualWidth) / 2);
                 // Listeners are told after the relayout so attached lines can follow the new size.
