@@ -106,7 +106,7 @@ namespace WorkflowDesigner.Workflow.Item
 			sNodeShadow.Width = Width;
 			sNodeShadow.Height = Height;
 			BlurEffect myBlurEffect = new BlurEffect ();
-			myBlurEffect.Radius = 20; // 模糊半径
+			myBlurEffect.Radius = Utility.dBlurEffectRadius; // 模糊半径
 			sNodeShadow.Effect = myBlurEffect;
 			sNodeShadow.Fill = new SolidColorBrush (clrShardow);
 			//鼠标事件

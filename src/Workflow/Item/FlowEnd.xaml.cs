@@ -116,9 +116,9 @@ namespace WorkflowDesigner.Workflow.Item
 			sNodeShadow.Height = base.Height;
 			// The blur makes the shadow a soft halo. Its fill colour changes to show hover and
 			// focus.
-			BlurEffect e = new BlurEffect();
-			e.Radius = 20;
-			sNodeShadow.Effect = e;
+			BlurEffect blurEffect = new BlurEffect();
+			blurEffect.Radius = Utility.dBlurEffectRadius;
+			sNodeShadow.Effect = blurEffect;
 			sNodeShadow.Fill = new SolidColorBrush(clrShardow);
 			sNodeShadow.MouseEnter += new MouseEventHandler(Node_OnMouseEnter);
 			sNodeShadow.MouseLeave += new MouseEventHandler(Node_OnMouseLeave);

@@ -114,7 +114,7 @@ namespace WorkflowDesigner.Workflow.Item
             sNodeShadow.Width = base.Width;
             sNodeShadow.Height = base.Height;
             BlurEffect blurEffect = new BlurEffect();
-            blurEffect.Radius = 20;
+            blurEffect.Radius = Utility.dBlurEffectRadius;
             sNodeShadow.Effect = blurEffect;
             sNodeShadow.Fill = new SolidColorBrush(clrShardow);
             sNodeShadow.MouseEnter += new MouseEventHandler(Node_OnMouseEnter);

@@ -138,7 +138,7 @@ namespace WorkflowDesigner.Workflow.Item
             sNodeShadow.Height = Height;
             // 当形状需要模糊时
             BlurEffect myBlurEffect = new BlurEffect();
-            myBlurEffect.Radius = 20;
+            myBlurEffect.Radius = Utility.dBlurEffectRadius;
             sNodeShadow.Effect = myBlurEffect;
             sNodeShadow.Fill = new SolidColorBrush(clrShardow);
             sNodeShadow.MouseEnter += new MouseEventHandler(this.Node_OnMouseEnter);
