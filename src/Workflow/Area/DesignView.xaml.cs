@@ -119,8 +119,7 @@ namespace WorkflowDesigner.Workflow.Area
             this.LayoutRoot.Children.Add(fc);
             fc.MoveTo(300, 400);
 
-            FlowBeeline fb = null;
-            fb = new FlowBeeline();
+            FlowBeeline fb = new FlowBeeline();
             // InitLine can refuse a pair, and only accepted lines are added to the view.
             if (fb.InitLine(fs, fn1)) 
             {
@@ -525,9 +524,8 @@ namespace WorkflowDesigner.Workflow.Area
                 {
                     foreach (Line l in lsGridLine)
                     {
-                        Line linetemp = l;
-                        linetemp.Stroke = br;
-                        linetemp.Visibility = Visibility.Visible;
+                        l.Stroke = br;
+                        l.Visibility = Visibility.Visible;
                     }
                 }
 
@@ -572,8 +570,7 @@ namespace WorkflowDesigner.Workflow.Area
             {
                 foreach (Line l in lsGridLine)
                 {
-                    Line lineLocal = l;
-                    lineLocal.Visibility = Visibility.Collapsed;
+                    l.Visibility = Visibility.Collapsed;
                 }
                 m_isGridLineShow = false;
             }

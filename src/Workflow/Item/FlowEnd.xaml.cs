@@ -176,8 +176,7 @@ namespace WorkflowDesigner.Workflow.Item
 			// pass, with equal sides, lays out the parts.
 			if (base.Width != base.Height)
 			{
-				double width;
-				width = Math.Max(base.Height, base.Width);
+				double width = Math.Max(base.Height, base.Width);
 				base.Height = base.Width = width;
 				return;
 			}
@@ -383,8 +382,7 @@ namespace WorkflowDesigner.Workflow.Item
 			// handler.
 			if (base.Width != base.Height)
 			{
-				double width;
-				width = Math.Max(base.Height, base.Width);
+				double width = Math.Max(base.Height, base.Width);
 				base.Height = base.Width = width;
 			}
 

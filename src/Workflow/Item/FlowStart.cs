@@ -396,7 +396,7 @@ namespace WorkflowDesigner.Workflow.Item
             {
                 doubleClickTimer.Start();
                 isMouseDown = true;
-                offsetPosition = (Point)e.GetPosition(this);
+                offsetPosition = e.GetPosition(this);
                 sNodeOutter.CaptureMouse();
             }
         }
